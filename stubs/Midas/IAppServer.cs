@@ -1,7 +1,6 @@
 // Stand-in for the MIDAS type library: the provider interface that the COM client calls.
 // The real type library is outside code that no registry serves; this holds only the members
 // that KGnPronc implements.
-using System;
 
 namespace Midas
 {
