@@ -19,8 +19,8 @@ namespace KGnProncBD
     {
 
         /// <summary>
-        /// Channel built by Set_Appserver. InicializaServer replaces it when a call is retried
-        /// after reconnecting, and Dispose closes or aborts it.
+        /// Channel built by Set_Appserver, which aborts the one it replaces. InicializaServer
+        /// replaces it when a call is retried after reconnecting, and Dispose closes or aborts it.
         /// </summary>
         private ServiceReference.IKGnProncWCF com;
         /// <summary>
@@ -304,7 +304,7 @@ namespace KGnProncBD
 
         /// <summary>
         /// Saves the login input first so that InicializaServer can replay it. A communication
-        /// error or timeout is not thrown. It returns 0 with p_data_out set to 0 and the error text
+        /// error or timeout is not thrown. It returns 1 with p_data_out set to 0 and the error text
         /// in p_txtError.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
@@ -330,13 +330,13 @@ namespace KGnProncBD
             {
                 p_data_out = 0;
                 p_txtError = (String) e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = (String)e.Message;
-                return 0;
+                return 1;
             }
 
             catch (Exception e)
@@ -571,8 +571,6 @@ namespace KGnProncBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // If this login hits a communication error, ProgramLogin returns 0, which is not 1, so
-            // the retry goes ahead on the new channel anyway.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
 
@@ -581,13 +579,16 @@ namespace KGnProncBD
         }
 
         /// <summary>
-        /// Must run before any other call. It replaces the channel without closing the previous
-        /// one.
+        /// Must run before any other call. It aborts the previous channel before replacing it.
         /// </summary>
         public void Set_Appserver(String valueA, String valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<ServiceReference.IKGnProncWCF>(valueA, valueB).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)

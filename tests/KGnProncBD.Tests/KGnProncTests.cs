@@ -202,7 +202,7 @@ namespace KGnProncBD.Tests
             string puerto = corto.Puerto.ToString();
             corto.Detener();
             pronc.Set_Appserver("127.0.0.1", puerto);
-            Assert.Equal(0, pronc.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
+            Assert.Equal(1, pronc.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
             Assert.Equal(0, datos);
             Assert.Contains("127.0.0.1:" + puerto, error);
         }
