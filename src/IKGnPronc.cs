@@ -12,7 +12,7 @@ namespace KGnProncBD
     public interface IKGnPronc
     {
 
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String pStServidor, String pStPuerto);
         /// <summary>
         /// Array arguments are passed as object so that COM clients can send variant arrays. Each
         /// method casts them to object[].

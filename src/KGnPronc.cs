@@ -39,8 +39,8 @@ namespace KGnProncBD
         /// Connection values saved by Set_Appserver so that InicializaServer can rebuild the
         /// channel with the same values.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
 
         #region Implementacion de IAppServer
@@ -570,7 +570,7 @@ namespace KGnProncBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
 
@@ -581,15 +581,15 @@ namespace KGnProncBD
         /// <summary>
         /// Must run before any other call. It aborts the previous channel before replacing it.
         /// </summary>
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String pStServidor, String pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
             if (com != null)
             {
                 ((System.ServiceModel.IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<ServiceReference.IKGnProncWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IKGnProncWCF>(pStServidor, pStPuerto).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
         {

@@ -4,9 +4,8 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the session channel to the application server. valueA is the server's host name and
-    /// valueB its port; the channel talks net.tcp with no security, which gives the session that
-    /// the contract requires.
+    /// Builds the session channel to the application server on pStServidor, port pStPuerto. The
+    /// channel talks net.tcp with no security, which gives the session that the contract requires.
     /// </summary>
     public class ServiceWrapper<T>
     {
@@ -15,9 +14,9 @@ namespace KactusDiscovery
         /// </summary>
         public T Channel { get; private set; }
 
-        public ServiceWrapper(String valueA, String valueB)
+        public ServiceWrapper(String pStServidor, String pStPuerto)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KGnProncWCF"));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + pStServidor + ":" + pStPuerto + "/KGnProncWCF"));
             Channel = factory.CreateChannel();
         }
     }
