@@ -71,7 +71,7 @@ namespace KGnProncBD
             {
                 InicializaServer();
 
-                AS_ApplyUpdates_result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); ;
+                AS_ApplyUpdates_result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (AS_ApplyUpdates_result == null) { 
                     return DBNull.Value;
                 }
@@ -106,9 +106,7 @@ namespace KGnProncBD
             if (Params is DBNull) { Params = ""; }
             object[] parametros;
             object AS_GetRecords_result;
-            // The DBNull test is always true at this point, because DBNull was already replaced
-            // above. Only the object[] check decides the branch.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 parametros = (object[])Params;
             }
@@ -176,7 +174,7 @@ namespace KGnProncBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, arreglo); ;
+                return com.AS_DataRequest(ProviderName, arreglo);
             }
             catch (TimeoutException ex)
             {
@@ -227,7 +225,7 @@ namespace KGnProncBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData); ;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -329,13 +327,13 @@ namespace KGnProncBD
             catch (System.ServiceModel.CommunicationException e)
             {
                 p_data_out = 0;
-                p_txtError = (String) e.Message;
+                p_txtError = e.Message;
                 return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
-                p_txtError = (String)e.Message;
+                p_txtError = e.Message;
                 return 1;
             }
 
@@ -601,12 +599,12 @@ namespace KGnProncBD
                 // A faulted channel can only be aborted, because calling Close on it would throw.
                 if (((System.ServiceModel.IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted)
                 {
-                    ((System.ServiceModel.IClientChannel)(com)).Abort();
+                    ((System.ServiceModel.IClientChannel)com).Abort();
                     return;
                 }
                 else
                 {
-                    ((System.ServiceModel.ICommunicationObject)((System.ServiceModel.IClientChannel)com)).Close();
+                    ((System.ServiceModel.IClientChannel)com).Close();
                 }
             }
         }
