@@ -313,10 +313,9 @@ namespace KGnProncBD
                 g_data_in = p_data_in;
                 // A non-array input throws InvalidCastException, which is reported through the
                 // general catch block. g_data_in is already set at that point.
-                object[] pDataIn = (object[])p_data_in;
                 object[] pDataOut;
                 int ProgramLogin_result;
-                ProgramLogin_result=com.ProgramLogin(pDataIn, out pDataOut, out p_txtError);
+                ProgramLogin_result=com.ProgramLogin((object[])p_data_in, out pDataOut, out p_txtError);
                 p_data_out=pDataOut;
                 return ProgramLogin_result;
             }
@@ -438,9 +437,8 @@ namespace KGnProncBD
         {
             try
             {
-                object[] pArray = (object[])pArrPrograma;
                 object[] pOut;
-                com.BuscarPathProgramaArreglo(pArray, pStParams, pStTipUsua, pStCodUsua, out pOut);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pOut);
                 pDataOUT = pOut;
             }
             catch (System.ServiceModel.FaultException e)
@@ -466,10 +464,7 @@ namespace KGnProncBD
         {
             try
             {
-                object[] pDataIN2 = (object[])pDataIN;
-                int GenerarRMT_result;
-                GenerarRMT_result=com.GenerarRMT(pDataIN2);
-                return GenerarRMT_result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -494,8 +489,7 @@ namespace KGnProncBD
         {
             try
             {
-                object[] pDataIN2 = (object[])pDataIN;
-                com.AsignaEmpresa(pDataIN2);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -523,10 +517,9 @@ namespace KGnProncBD
         {
             try
             {
-                object[] pSQLIN2 = (object[])pDataIN;
                 object[] pDataOut;
                 int EjecutarSQL_resultado;
-                EjecutarSQL_resultado = com.EjecutarSQL(pSQLIN2, out pDataOut, out pStError);
+                EjecutarSQL_resultado = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return EjecutarSQL_resultado;
             }
@@ -537,20 +530,18 @@ namespace KGnProncBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object[] pSQLIN = (object[])pDataIN;
                 object[] pDataOut;
                 int EjecutarSQL_resultado;
-                EjecutarSQL_resultado = com.EjecutarSQL(pSQLIN, out pDataOut, out pStError);
+                EjecutarSQL_resultado = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return EjecutarSQL_resultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] pSQLIN = (object[])pDataIN;
                 object[] pDataOut;
                 int EjecutarSQL_resultado;
-                EjecutarSQL_resultado = com.EjecutarSQL(pSQLIN, out pDataOut, out pStError);
+                EjecutarSQL_resultado = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return EjecutarSQL_resultado;
             }
