@@ -46,7 +46,7 @@ namespace KGnProncBD.Tests
             corto.Detener();
         }
 
-        #region Un test por trabajo
+        #region Operaciones
 
         [Fact]
         public void ProgramLoginDevuelveElUsuarioYLaSesion()
